@@ -1,0 +1,63 @@
+using System.Drawing;
+
+namespace SmartGame
+{
+	public class SGBlackScreen : SGScreen
+	{
+		private string mText;
+		private int mTextSize;
+		private Size mSize;
+		protected bool mClicked;
+		public SGBlackScreen(System.Drawing.Size size, string text, int textSize)
+		{
+			mSize = size;
+			mText = text;
+			mTextSize = textSize;
+		}
+
+		public override void RefreashTotalScreen()
+		{
+			using (Graphics g = Graphics.FromImage(mBufferImage))
+			{
+				g.Clear(Color.Black);
+
+				//On crÃ©e un font pour dessiner
+				Font tr = new Font("Times New Roman", mTextSize, FontStyle.Bold);
+				//On dessine
+				int textSize = (int)(g.MeasureString(mText, tr).Width / 2f);
+				g.DrawString(mText, tr, new SolidBrush(Color.FromArgb(255,255,255)), mBufferImage.Width/2 - textSize, mBufferImage.Height / 2 - mTextSize);
+			}
+		}
+
+		public override void Init()
+		{
+			mBufferImage = new Bitmap(mSize.Width, mSize.Height);
+			mClicked = false;
+			RefreashTotalScreen();
+		}
+
+		public override void Update()
+		{
+		}
+
+		public override void Dispose()
+		{
+			mBufferImage.Dispose();
+		}
+
+		public override void OnMouseDown(Point MousePos)
+		{
+			mClicked = true;
+		}
+
+		public override void OnMouseMove(Point MousePos)
+		{
+		}
+
+		public override void OnMouseUp(Point MousePos)
+		{
+		}
+
+
+	}
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using System.Drawing;
+using Microsoft.WindowsCE.Forms;
+
+
+/// <summary>
+/// Classe regroupant des fonctions utiles Ã  tous les jeux
+/// </summary>
+namespace SmartGame
+{
+	public static class SGTools
+	{
+		/// <summary>
+		/// CrÃ©e une police de lettre tournÃ©e dans le sens horaire de angleInDegrees 
+		/// </summary>
+		/// <param name="fontname">Le type de font</param>
+		/// <param name="fontSize">La taille de la font</param>
+		/// <param name="angleInDegrees">L'angle de rotation dans le sens horaire</param>
+		/// <returns>Le nouvel objet font crÃ©Ã© </returns>
+		public static Font CreateRotatedFont(String fontname, int fontSize, int angleInDegrees)
+		{
+			LogFont myLogFont = new LogFont();
+			Graphics objGraphics = SGGlobals.gCurrentForm.CreateGraphics();
+
+			myLogFont.Height = fontSize;
+			myLogFont.Escapement = angleInDegrees * 10;
+			myLogFont.Orientation = myLogFont.Escapement;
+			myLogFont.FaceName = fontname;
+			myLogFont.CharSet = LogFontCharSet.Default;
+			myLogFont.OutPrecision = LogFontPrecision.Default;
+			myLogFont.ClipPrecision = LogFontClipPrecision.Default;
+			myLogFont.Quality = LogFontQuality.ClearType;
+			myLogFont.PitchAndFamily = LogFontPitchAndFamily.Default;
+
+			objGraphics.Dispose();
+			return Font.FromLogFont(myLogFont);
+		}
+
+		public static float AdaptFontSizeForCurrentDPI(float tFontSizeInPx)
+		{
+			float myDPI = 0;
+			using (Graphics g = SGGlobals.gCurrentForm.CreateGraphics())
+			{
+				myDPI = g.DpiX;
+			}
+			float myFontSizeInPt = (tFontSizeInPx * 72.0f) / myDPI;
+			return myFontSizeInPt;
+		}
+
+
+	}
+}
