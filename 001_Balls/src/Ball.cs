@@ -261,16 +261,14 @@ namespace Balls
 
         /// <summary>
         /// Pushes the ball away from the touch point along the line from the touch to mPosition,
-        /// the image's top-left corner and not mCenter. Each component is multiplied by mStrength
-        /// and divided by a vector length, so neither exceeds mStrength in size.
+        /// the image's top-left corner and not mCenter, with a push of length mStrength.
         /// </summary>
         private void CalculateWavesImpact()
         {
             if (!Level.MousePos.Equals(Vector2D.Zero))
             {
                 Vector2D lVector = mPosition - Level.MousePos;
-                lVector.X = lVector.X * Level.Waves.mStrength / lVector.Norm();
-                lVector.Y = lVector.Y * Level.Waves.mStrength / lVector.Norm();
+                lVector = Level.Waves.mStrength / lVector.Norm() * lVector;
 
                 mAcceleration = mAcceleration + lVector;
             }
@@ -350,11 +348,12 @@ namespace Balls
                     }
                 }
 
-                // A run still open at the end of the list is scored here.
+                // A run still open at the end of the list is scored here, as the loop would at
+                // i = Count.
                 if (mesurment > max)
                 {
                     max = mesurment;
-                    lReturnValue = mPerimeter[mPerimeter.Count - 2 - (max / 2)];
+                    lReturnValue = mPerimeter[mPerimeter.Count - 1 - (max / 2)];
                 }
 
                 ((Bitmap)obstacle.mMask).UnlockBits(lData);

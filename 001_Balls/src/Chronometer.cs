@@ -86,9 +86,8 @@ namespace Balls
                         mTime = lSessionTimeSpan;
                         mTimeStr = string.Format("{0:00}:{1:00}", mTime.Minutes, mTime.Seconds);
                         update = true;
-                        // 59 minutes already exceed 59 seconds, so the count stops once 59:00 is
-                        // reached.
-                        if (mTime.TotalMinutes >= 59 && mTime.TotalSeconds >= 59)
+                        // The count stops at 59:59, the last time "mm:ss" can show.
+                        if (mTime.Minutes >= 59 && mTime.Seconds >= 59)
                         {
                             Stop();
                         }

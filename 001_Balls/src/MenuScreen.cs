@@ -13,6 +13,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Reflection;
 using SmartGame;
+using ButtonState = SmartGame.ButtonState;
 
 namespace Balls
 {
@@ -107,7 +108,7 @@ namespace Balls
         // nothing if there is none, so the baked background shows through.
         foreach(MenuButton Btn in mButtons)
         {
-          if(Btn.mState == ButtonState.PRESSED)
+          if(Btn.mState == ButtonState.BS_PRESSED)
           {
             R = new Rectangle(Btn.mImagePosition.X, Btn.mImagePosition.Y, Btn.mPressedImage.Width, Btn.mPressedImage.Height);
             g.DrawImage(Btn.mPressedImage, R, 0, 0, Btn.mPressedImage.Width, Btn.mPressedImage.Height, GraphicsUnit.Pixel, ImgAttr);
@@ -119,9 +120,8 @@ namespace Balls
           }
         }
 
-        // NoWrap and NoClip keep the rotated line as a single run that is not cut off at the
-        // drawing point.
-        g.DrawString(mRecords[(int)Program.gCurrentWorld], mRecordFont, new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 255)), (float)mRecordPos.X, (float)mRecordPos.Y, new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip));
+        // The line runs down the screen from mRecordPos, as the rotated font drew it on the device.
+        SGTools.DrawRotatedString(g, mRecords[(int)Program.gCurrentWorld], mRecordFont, new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 255)), mRecordPos);
       }
     }
 
@@ -294,8 +294,8 @@ namespace Balls
 
           // Oui and Non start locked so they cannot be tapped until the panel has finished sliding
           // open.
-          GetNamedButton("Non").mState = ButtonState.LOCKED;
-          GetNamedButton("Oui").mState = ButtonState.LOCKED;
+          GetNamedButton("Non").mState = ButtonState.BS_INACTIF;
+          GetNamedButton("Oui").mState = ButtonState.BS_INACTIF;
 
           // Only the selected world is switched on. The others keep their default off state from
           // creation.
@@ -314,15 +314,15 @@ namespace Balls
 
           // The active language button is both on and locked, so tapping it again does nothing and
           // only the other language can be chosen.
-          if(SGGlobals.gCurrentLanguage == SGLang.FR)
+          if(SGGlobals.gCurrentLanguage == SGLang.fr)
           {
             ((OnOffButton)GetNamedButton("Fr")).SetOn();
-            GetNamedButton("Fr").mState = ButtonState.LOCKED;
+            GetNamedButton("Fr").mState = ButtonState.BS_INACTIF;
           }
           else
           {
             ((OnOffButton)GetNamedButton("En")).SetOn();
-            GetNamedButton("En").mState = ButtonState.LOCKED;
+            GetNamedButton("En").mState = ButtonState.BS_INACTIF;
           }
 
           // Paints the buffer once all state above is set. After this point, Update repaints only
@@ -349,7 +349,7 @@ namespace Balls
           // so each change is painted a single time.
           foreach(MenuButton Btn in mButtons)
           {
-            if(Btn.mState == ButtonState.CLICKED)
+            if(Btn.mState == ButtonState.BS_JUST_PRESSED)
             {
               using(Graphics g = Graphics.FromImage(mBufferImage))
               {
@@ -360,7 +360,7 @@ namespace Balls
               // frame.
               Btn.mState = Btn.mState + 1;
             }
-            else if(Btn.mState == ButtonState.UNCLICKED)
+            else if(Btn.mState == ButtonState.BS_JUST_RELEASED)
             {
               using(Graphics g = Graphics.FromImage(mBufferImage))
               {
@@ -402,8 +402,8 @@ namespace Balls
               // Oui and Non are set to RELEASED, so the first taps the menu accepts after the
               // slide are on them.
               ValidPos.X = ValidOpenX;
-              GetNamedButton("Oui").mState = ButtonState.RELEASED;
-              GetNamedButton("Non").mState = ButtonState.RELEASED;
+              GetNamedButton("Oui").mState = ButtonState.BS_RELEASED;
+              GetNamedButton("Non").mState = ButtonState.BS_RELEASED;
               mMenuState = MenuSate.MS_NORMAL;
             }
 
@@ -438,7 +438,7 @@ namespace Balls
                 }
             }
 
-            g.DrawString(mRecords[(int)Program.gCurrentWorld], mRecordFont, new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 255)), (float)mRecordPos.X, (float)mRecordPos.Y, new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip));
+            SGTools.DrawRotatedString(g, mRecords[(int)Program.gCurrentWorld], mRecordFont, new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 255)), mRecordPos);
           }
           break;
 
@@ -463,21 +463,21 @@ namespace Balls
               // released and advances it, which undoes the locking done by Reinitialiser.
               foreach(MenuButton Btn in mButtons)
               {
-                Btn.mState = ButtonState.UNCLICKED;
+                Btn.mState = ButtonState.BS_JUST_RELEASED;
               }
               // The current language button is locked again afterwards, which keeps the rule set
               // up in Init. Oui and Non return to locked, and Reinitialiser is switched back off.
-              if(SGGlobals.gCurrentLanguage == SGLang.EN)
+              if(SGGlobals.gCurrentLanguage == SGLang.en)
               {
-                GetNamedButton("En").mState = ButtonState.LOCKED;
+                GetNamedButton("En").mState = ButtonState.BS_INACTIF;
               }
               else
               {
-                GetNamedButton("Fr").mState = ButtonState.LOCKED;
+                GetNamedButton("Fr").mState = ButtonState.BS_INACTIF;
               }
               ((OnOffButton)GetNamedButton("Reinitialiser")).SetOff();
-              GetNamedButton("Oui").mState = ButtonState.LOCKED;
-              GetNamedButton("Non").mState = ButtonState.LOCKED;
+              GetNamedButton("Oui").mState = ButtonState.BS_INACTIF;
+              GetNamedButton("Non").mState = ButtonState.BS_INACTIF;
               mMenuState = MenuSate.MS_NORMAL;
             }
 
@@ -509,7 +509,7 @@ namespace Balls
                 }
             }
 
-            g.DrawString(mRecords[(int)Program.gCurrentWorld], mRecordFont, new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 255)), (float)mRecordPos.X, (float)mRecordPos.Y, new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip));
+            SGTools.DrawRotatedString(g, mRecords[(int)Program.gCurrentWorld], mRecordFont, new System.Drawing.SolidBrush(Color.FromArgb(255, 255, 255)), mRecordPos);
           }
           break;
       }
@@ -547,20 +547,20 @@ namespace Balls
       {
         if(Btn.Contains(MousePos))
         {
-          if(Btn.mState == ButtonState.RELEASED)
-            Btn.mState = ButtonState.CLICKED;
+          if(Btn.mState == ButtonState.BS_RELEASED)
+            Btn.mState = ButtonState.BS_JUST_PRESSED;
         }
         else
         {
-          if(Btn.mState == ButtonState.PRESSED)
+          if(Btn.mState == ButtonState.BS_PRESSED)
           {
-            Btn.mState = ButtonState.UNCLICKED;
+            Btn.mState = ButtonState.BS_JUST_RELEASED;
             // Oui and Non are restored with a full redraw, which also repaints the panel beneath
             // them. They go straight back to RELEASED so that Update does not process them again.
             if(Btn.mName.Equals("Oui") || Btn.mName.Equals("Non"))
             {
               RefreashTotalScreen();
-              Btn.mState = ButtonState.RELEASED;
+              Btn.mState = ButtonState.BS_RELEASED;
             }
           }
         }
@@ -588,9 +588,9 @@ namespace Balls
     {
       foreach(MenuButton Btn in mButtons)
       {
-        if(Btn.Contains(MousePos) && Btn.mState != ButtonState.LOCKED)
+        if(Btn.Contains(MousePos) && Btn.mState != ButtonState.BS_INACTIF)
         {
-          Btn.mState = ButtonState.UNCLICKED;
+          Btn.mState = ButtonState.BS_JUST_RELEASED;
           // Every unlocked on/off button is toggled first. The branches below read mOn to find out
           // which way it went.
           if(Btn is OnOffButton)
@@ -609,10 +609,10 @@ namespace Balls
           // Init then rebuilds all screen content in the new language.
           if(Btn.mName.Equals("Fr"))
           {
-            Btn.mState = ButtonState.LOCKED;
-            Program.SetLanguage(SGLang.FR);
+            Btn.mState = ButtonState.BS_INACTIF;
+            Program.SetLanguage(SGLang.fr);
             ((OnOffButton)GetNamedButton("En")).SetOff();
-            GetNamedButton("En").mState = ButtonState.UNCLICKED;
+            GetNamedButton("En").mState = ButtonState.BS_JUST_RELEASED;
             // Sauvegarde
             Assembly Asmb = Assembly.GetExecutingAssembly();
             string AssemblyPath = System.IO.Path.GetDirectoryName(Asmb.GetModules()[0].FullyQualifiedName);
@@ -629,10 +629,10 @@ namespace Balls
           }
           else if(Btn.mName.Equals("En"))
           {
-            Btn.mState = ButtonState.LOCKED;
-            Program.SetLanguage(SGLang.EN);
+            Btn.mState = ButtonState.BS_INACTIF;
+            Program.SetLanguage(SGLang.en);
             ((OnOffButton)GetNamedButton("Fr")).SetOff();
-            GetNamedButton("Fr").mState = ButtonState.UNCLICKED;
+            GetNamedButton("Fr").mState = ButtonState.BS_JUST_RELEASED;
             // Sauvegarde
             Assembly Asmb = Assembly.GetExecutingAssembly();
             string AssemblyPath = System.IO.Path.GetDirectoryName(Asmb.GetModules()[0].FullyQualifiedName);
@@ -665,8 +665,8 @@ namespace Balls
               Program.gCurrentWorld = World.W_WOOD;
               ((OnOffButton)GetNamedButton("Ice")).SetOff();
               ((OnOffButton)GetNamedButton("Ground")).SetOff();
-              GetNamedButton("Ice").mState = ButtonState.UNCLICKED;
-              GetNamedButton("Ground").mState = ButtonState.UNCLICKED;
+              GetNamedButton("Ice").mState = ButtonState.BS_JUST_RELEASED;
+              GetNamedButton("Ground").mState = ButtonState.BS_JUST_RELEASED;
 
               // The world has changed, so the background and record must change too, which needs a
               // full redraw.
@@ -686,8 +686,8 @@ namespace Balls
               Program.gCurrentWorld = World.W_ICE;
               ((OnOffButton)GetNamedButton("Wood")).SetOff();
               ((OnOffButton)GetNamedButton("Ground")).SetOff();
-              GetNamedButton("Wood").mState = ButtonState.UNCLICKED;
-              GetNamedButton("Ground").mState = ButtonState.UNCLICKED;
+              GetNamedButton("Wood").mState = ButtonState.BS_JUST_RELEASED;
+              GetNamedButton("Ground").mState = ButtonState.BS_JUST_RELEASED;
 
               RefreashTotalScreen();
             }
@@ -703,8 +703,8 @@ namespace Balls
               Program.gCurrentWorld = World.W_GROUND;
               ((OnOffButton)GetNamedButton("Ice")).SetOff();
               ((OnOffButton)GetNamedButton("Wood")).SetOff();
-              GetNamedButton("Ice").mState = ButtonState.UNCLICKED;
-              GetNamedButton("Wood").mState = ButtonState.UNCLICKED;
+              GetNamedButton("Ice").mState = ButtonState.BS_JUST_RELEASED;
+              GetNamedButton("Wood").mState = ButtonState.BS_JUST_RELEASED;
 
               RefreashTotalScreen();
             }
@@ -724,7 +724,7 @@ namespace Balls
             // opens, including Oui and Non, which the scroll-down step unlocks when it finishes.
             foreach(MenuButton Buttons in mButtons)
             {
-              Buttons.mState = ButtonState.LOCKED;
+              Buttons.mState = ButtonState.BS_INACTIF;
             }
             mMenuState = MenuSate.MS_SCROLL_DOWN;
           }
@@ -732,8 +732,8 @@ namespace Balls
           {
             // Locking both answers at once means a second tap cannot run the reset twice while the
             // panel slides closed.
-            Btn.mState = ButtonState.LOCKED;
-            GetNamedButton("Non").mState = ButtonState.LOCKED;
+            Btn.mState = ButtonState.BS_INACTIF;
+            GetNamedButton("Non").mState = ButtonState.BS_INACTIF;
             mMenuState = MenuSate.MS_SCROLL_UP;
 
             Assembly Asmb = Assembly.GetExecutingAssembly();
@@ -783,8 +783,8 @@ namespace Balls
           {
             // Non closes the panel just as Oui does, but leaves the save file and the records
             // untouched.
-            Btn.mState = ButtonState.LOCKED;
-            GetNamedButton("Oui").mState = ButtonState.LOCKED;
+            Btn.mState = ButtonState.BS_INACTIF;
+            GetNamedButton("Oui").mState = ButtonState.BS_INACTIF;
             mMenuState = MenuSate.MS_SCROLL_UP;
           }
         }

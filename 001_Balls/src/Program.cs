@@ -26,6 +26,7 @@ namespace Balls
         static void Main()
         {
             SGGlobals.gCurrentForm = new BallsForm();
+            MessageHandler lMessageHandler = new MessageHandler();
             SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_FIRST_SCREEN]);
 
             Application.Run(SGGlobals.gCurrentForm);

@@ -36,7 +36,7 @@ namespace Balls
                 // Draw background
                 lTotalScreenDC.DrawImage(mBackImage, 0, 0);
 
-                if (mQuitBtn.mState == ButtonState.eButtonstatePressed)
+                if (mQuitBtn.mState == ButtonState.BS_PRESSED)
                 {
                     lTotalScreenDC.DrawImage(mQuitBtn.mPressedImage, mQuitBtn.mImagePosition.X, mQuitBtn.mImagePosition.Y);
                 }
@@ -70,7 +70,7 @@ namespace Balls
 
         public override void Update()
         {
-            if (mQuitBtn.mState == ButtonState.eButtonstatePressing)
+            if (mQuitBtn.mState == ButtonState.BS_JUST_PRESSED)
             {
                 // Update the button
                 using (Graphics lTotalScreenDC = Graphics.FromImage(mBufferImage))
@@ -81,7 +81,7 @@ namespace Balls
                 // only once.
                 ++mQuitBtn.mState;
             }
-            else if (mQuitBtn.mState == ButtonState.eButtonstateReleasing)
+            else if (mQuitBtn.mState == ButtonState.BS_JUST_RELEASED)
             {
                 // Update the button
                 using (Graphics lTotalScreenDC = Graphics.FromImage(mBufferImage))
@@ -116,16 +116,16 @@ namespace Balls
             // only once it has fully returned to Released.
             if (mQuitBtn.Contains(MousePos))
             {
-                if (mQuitBtn.mState == ButtonState.eButtonstateReleased)
+                if (mQuitBtn.mState == ButtonState.BS_RELEASED)
                 {
-                    mQuitBtn.mState = ButtonState.eButtonstatePressing;
+                    mQuitBtn.mState = ButtonState.BS_JUST_PRESSED;
                 }
             }
             else
             {
-                if (mQuitBtn.mState == ButtonState.eButtonstatePressed)
+                if (mQuitBtn.mState == ButtonState.BS_PRESSED)
                 {
-                    mQuitBtn.mState = ButtonState.eButtonstateReleasing;
+                    mQuitBtn.mState = ButtonState.BS_JUST_RELEASED;
                 }
             }
         }
@@ -144,9 +144,9 @@ namespace Balls
         {
             // A disabled button ignores the lift. Any other state, even Released, is set to
             // Releasing.
-            if (mQuitBtn.Contains(MousePos) && mQuitBtn.mState != ButtonState.eButtonstateDisabled)
+            if (mQuitBtn.Contains(MousePos) && mQuitBtn.mState != ButtonState.BS_INACTIF)
             {
-                mQuitBtn.mState = ButtonState.eButtonstateReleasing;
+                mQuitBtn.mState = ButtonState.BS_JUST_RELEASED;
                 SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[1]);
             }
         }

@@ -35,7 +35,20 @@ namespace SmartGame
 			myLogFont.PitchAndFamily = LogFontPitchAndFamily.Default;
 
 			objGraphics.Dispose();
-			return Font.FromLogFont(myLogFont);
+			return new Font(myLogFont.FaceName, myLogFont.Height, GraphicsUnit.Pixel);
+		}
+
+		/// <summary>
+		/// Dessine un texte tourne de 90 degres dans le sens horaire depuis position, le haut des lettres
+		/// vers +X, comme le dessinait une police de CreateRotatedFont(..., 270) sur le terminal
+		/// </summary>
+		public static void DrawRotatedString(Graphics g, String text, Font font, Brush brush, Point position)
+		{
+			g.TranslateTransform(position.X, position.Y);
+			g.RotateTransform(90);
+			// NoWrap et NoClip gardent la ligne entiere
+			g.DrawString(text, font, brush, 0, 0, new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip));
+			g.ResetTransform();
 		}
 
 		public static float AdaptFontSizeForCurrentDPI(float tFontSizeInPx)
