@@ -30,6 +30,7 @@ namespace Balls
         Font mTextFont;
         Point mTipsPos;
         ImageAttributes mImageAttributes;
+        bool mIsPressedOnStarter;
 
         public InGameScreen()
             : base()
@@ -250,6 +251,7 @@ namespace Balls
 
         public override void OnMouseDown(Point MousePos)
         {
+            mIsPressedOnStarter = mGameState == GameState.GS_STARTER;
             OnMouseDownOrMove(MousePos);
         }
 
@@ -259,13 +261,14 @@ namespace Balls
         }
 
         /// <summary>
-        /// A release means no touch; in GS_STARTER it is the tap that starts play.
+        /// A release means no touch; in GS_STARTER, after a press there, it is the tap that starts
+        /// play.
         /// </summary>
         public override void OnMouseUp(Point MousePos)
         {
             Level.MousePos = Vector2D.Zero;
 
-            if (mGameState == GameState.GS_STARTER)
+            if (mGameState == GameState.GS_STARTER && mIsPressedOnStarter)
             {
                 mGameState = GameState.GS_GAME;
                 mChronometer.Start();
