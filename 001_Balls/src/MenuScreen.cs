@@ -19,9 +19,9 @@ namespace Balls
 {
 
   /// <summary>
-  /// Button states are shared between the touch handlers and Update. The handlers set CLICKED or
-  /// UNCLICKED, and Update draws that change and moves the button to the next ButtonState value.
-  /// LOCKED buttons ignore taps.
+  /// Button states are shared between the touch handlers and Update. The handlers set BS_JUST_PRESSED or
+  /// BS_JUST_RELEASED, and Update draws that change and moves the button to the next ButtonState value.
+  /// BS_INACTIF buttons ignore taps.
   /// </summary>
   public class MenuScreen : SGScreen
   {
@@ -104,7 +104,7 @@ namespace Balls
         R = new Rectangle(WorldChoicePos.X, WorldChoicePos.Y, WorldChoice.Width, WorldChoice.Height);
         g.DrawImage(WorldChoice, R, 0, 0, WorldChoice.Width, WorldChoice.Height, GraphicsUnit.Pixel, ImgAttr);
 
-        // A PRESSED button shows its pressed image. Any other state shows the released image, or
+        // A BS_PRESSED button shows its pressed image. Any other state shows the released image, or
         // nothing if there is none, so the baked background shows through.
         foreach(MenuButton Btn in mButtons)
         {
@@ -345,7 +345,7 @@ namespace Balls
       switch(mMenuState)
       {
         case MenuSate.MS_NORMAL:
-          // Only CLICKED and UNCLICKED are transitional. Update draws them once and advances them,
+          // Only BS_JUST_PRESSED and BS_JUST_RELEASED are transitional. Update draws them once and advances them,
           // so each change is painted a single time.
           foreach(MenuButton Btn in mButtons)
           {
@@ -399,7 +399,7 @@ namespace Balls
             }
             else
             {
-              // Oui and Non are set to RELEASED, so the first taps the menu accepts after the
+              // Oui and Non are set to BS_RELEASED, so the first taps the menu accepts after the
               // slide are on them.
               ValidPos.X = ValidOpenX;
               GetNamedButton("Oui").mState = ButtonState.BS_RELEASED;
@@ -459,7 +459,7 @@ namespace Balls
             {
               ValidPos.X = ValidCloseX;
               
-              // Every button is set to UNCLICKED, so the next MS_NORMAL frame repaints it once as
+              // Every button is set to BS_JUST_RELEASED, so the next MS_NORMAL frame repaints it once as
               // released and advances it, which undoes the locking done by Reinitialiser.
               foreach(MenuButton Btn in mButtons)
               {
@@ -537,9 +537,9 @@ namespace Balls
     }
 
     /// <summary>
-    /// Handles press and drag alike. The button under the finger becomes CLICKED only from
-    /// RELEASED, so a locked button is never pressed. A pressed button the finger slides off
-    /// becomes UNCLICKED, which cancels it.
+    /// Handles press and drag alike. The button under the finger becomes BS_JUST_PRESSED only from
+    /// BS_RELEASED, so a locked button is never pressed. A pressed button the finger slides off
+    /// becomes BS_JUST_RELEASED, which cancels it.
     /// </summary>
     public void OnMouseDownOrMove(Point MousePos)
     {
@@ -556,7 +556,7 @@ namespace Balls
           {
             Btn.mState = ButtonState.BS_JUST_RELEASED;
             // Oui and Non are restored with a full redraw, which also repaints the panel beneath
-            // them. They go straight back to RELEASED so that Update does not process them again.
+            // them. They go straight back to BS_RELEASED so that Update does not process them again.
             if(Btn.mName.Equals("Oui") || Btn.mName.Equals("Non"))
             {
               RefreashTotalScreen();
