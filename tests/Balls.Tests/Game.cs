@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using SmartGame;
 using Xunit;
 
@@ -51,14 +53,24 @@ namespace Balls.Tests
         {
             SGScreen lScreen = SGGlobals.gCurrentScreen;
             lScreen.OnMouseDown(new Point(x, y));
-            lScreen.Update();
+            Updates(1, lScreen.Update);
             lScreen.OnMouseUp(new Point(x, y));
-            SGGlobals.gCurrentScreen.Update();
+            Updates(1);
         }
 
-        public static void Updates(int count)
+        /// <summary>
+        /// Runs count frames of update, the current screen's when it is null, each after a pause as the
+        /// form's timer makes: Mono's SoundPlayer crashes when two plays of one sound overlap, and the
+        /// first play of a level's sound takes a few milliseconds.
+        /// </summary>
+        public static void Updates(int count, Action update = null)
         {
-            for (int i = 0; i < count; i++) SGGlobals.gCurrentScreen.Update();
+            for (int i = 0; i < count; i++)
+            {
+                Thread.Sleep(10);
+                if (update != null) update();
+                else SGGlobals.gCurrentScreen.Update();
+            }
         }
 
         public static int Pixel(int x, int y)

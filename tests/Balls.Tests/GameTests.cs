@@ -29,7 +29,7 @@ namespace Balls.Tests
             InGameScreen lScreen = Game.Play(save, GROUND);
             Game.Tap(100, 100);
             PutBall(x, y);
-            lScreen.Update();
+            Game.Updates(1, lScreen.Update);
             return lScreen;
         }
 
@@ -38,7 +38,7 @@ namespace Balls.Tests
         /// </summary>
         static void UpdatesWhile(InGameScreen screen, GameState state, int count)
         {
-            for (int i = 0; i < count && SGGlobals.gCurrentScreen == screen && State(screen) == state; i++) screen.Update();
+            for (int i = 0; i < count && SGGlobals.gCurrentScreen == screen && State(screen) == state; i++) Game.Updates(1, screen.Update);
         }
 
         [Fact]
@@ -71,7 +71,7 @@ namespace Balls.Tests
             for (int i = 0; i < 30; i++)
             {
                 lScreen.OnMouseMove(new Point((int)lStart.X + 10, (int)lStart.Y - 15));
-                lScreen.Update();
+                Game.Updates(1, lScreen.Update);
             }
             Assert.NotEmpty(Level.Waves);
             Assert.True(Level.Ball.mPosition.Y > lStart.Y + 20);

@@ -48,7 +48,7 @@ namespace Balls.Tests
             Ball lBall = MakeBall(new Vector2D(100, 100), 10, new Vector2D(0, 0));
             Level.Waves = new Waves(4, 4, 40, 12, Color.Black, Color.White, 1.0f);
             Level.MousePos = new Vector2D(70, 60);
-            lBall.Update();
+            Game.Updates(1, lBall.Update);
             Assert.Equal(0.6, lBall.mAcceleration.X, 6);
             Assert.Equal(0.8, lBall.mAcceleration.Y, 6);
         }
@@ -123,7 +123,7 @@ namespace Balls.Tests
             Level.Obstacles.Add(lPhysics);
             lBall = MakeBall(new Vector2D(15, 15), 10, new Vector2D(0, 5), new Vector2D(9, 5));
             lBall.mSpeed = new Vector2D(0, 4);
-            lBall.CalculatePhysicsObjectsImpact();
+            Game.Updates(1, lBall.CalculatePhysicsObjectsImpact);
             Assert.Equal(new Vector2D(0, -2), lBall.mAcceleration);
 
             // On ice the same obstacle pulls the ball in, then throws it out once it lies inside.
@@ -131,16 +131,16 @@ namespace Balls.Tests
             lPhysics.mAspiration = 0.5f;
             lPhysics.mRejectSpeed = new Vector2D(3, 4);
             lBall = MakeBall(new Vector2D(35, 15), 10, new Vector2D(0, 5), new Vector2D(9, 5));
-            lBall.CalculatePhysicsObjectsImpact();
+            Game.Updates(1, lBall.CalculatePhysicsObjectsImpact);
             Assert.Equal(new Vector2D(-0.5, 0), lBall.mAcceleration);
 
             lBall.mPosition = new Vector2D(12, 17);
-            lBall.CalculatePhysicsObjectsImpact();
+            Game.Updates(1, lBall.CalculatePhysicsObjectsImpact);
             Assert.Equal(new Vector2D(15, 15), lBall.mPosition);
             Assert.Equal(new Vector2D(3, 4), lBall.mSpeed);
             Assert.True(lPhysics.mIsRejecting);
             lBall.mAcceleration = Vector2D.Zero;
-            lBall.CalculatePhysicsObjectsImpact();
+            Game.Updates(1, lBall.CalculatePhysicsObjectsImpact);
             Assert.Equal(Vector2D.Zero, lBall.mAcceleration);
         }
 
