@@ -22,10 +22,13 @@ namespace SmartGame
 				g.Clear(Color.Black);
 
 				//On crÃ©e un font pour dessiner
-				Font tr = new Font("Times New Roman", mTextSize, FontStyle.Bold);
-				//On dessine
-				int textSize = (int)(g.MeasureString(mText, tr).Width / 2f);
-				g.DrawString(mText, tr, new SolidBrush(Color.FromArgb(255,255,255)), mBufferImage.Width/2 - textSize, mBufferImage.Height / 2 - mTextSize);
+				using (Font tr = new Font("Times New Roman", mTextSize, FontStyle.Bold))
+				using (SolidBrush brush = new SolidBrush(Color.FromArgb(255,255,255)))
+				{
+					//On dessine
+					int textSize = (int)(g.MeasureString(mText, tr).Width / 2f);
+					g.DrawString(mText, tr, brush, mBufferImage.Width/2 - textSize, mBufferImage.Height / 2 - mTextSize);
+				}
 			}
 		}
 

@@ -89,6 +89,7 @@ namespace SmartGame
 
 		public override void RefreashTotalScreen()
 		{
+			mBufferImage.Dispose();
 			mBufferImage = new Bitmap(mBackImage);
 			//On recontruit l image tampon avec les differents bouttons
 			foreach (MenuButton bt in mButtons)
@@ -140,7 +141,7 @@ namespace SmartGame
 					using (Graphics g = Graphics.FromImage(mBufferImage))
 						if (bt.mReleasedImage != null)
 						{
-							g.DrawImage(bt.mPressedImage, bt.mImagePosition.X, bt.mImagePosition.Y);
+							g.DrawImage(bt.mReleasedImage, bt.mImagePosition.X, bt.mImagePosition.Y);
 						}
 						else
 						{

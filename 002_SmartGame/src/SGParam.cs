@@ -183,7 +183,11 @@ namespace SmartGame
 				p.Name = strs[0];
 				((FloatParameter)p).Value = float.Parse(strs[2], new System.Globalization.CultureInfo("en-US", false));
 			}
-			else p = new Parameter();
+			else
+			{
+				p = new Parameter();
+				p.Name = strs[0];
+			}
 
 			mParameters.Add(p);
 		}
