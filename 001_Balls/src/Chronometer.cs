@@ -63,9 +63,7 @@ namespace Balls
 
         public void reset()
         {
-            // Rebuilt from the Minutes and Seconds components only, so any hour part of mInitTime
-            // is dropped.
-            mTime = new TimeSpan(0, mInitTime.Minutes, mInitTime.Seconds);
+            mTime = mInitTime;
             mTimer.Reset();
         }
 

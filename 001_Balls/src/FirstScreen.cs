@@ -19,7 +19,9 @@ namespace Balls
 
         public override void RefreashTotalScreen()
         {
-            // The buffer now refers to the back image itself, not a copy of it.
+            // The buffer now refers to the back image itself, not a copy of it, and the bitmap it
+            // held before is released.
+            if (mBufferImage != mBackImage) mBufferImage.Dispose();
             mBufferImage = mBackImage;
         }
 

@@ -200,10 +200,13 @@ namespace Balls
                 // (0,255,0) as the transparent colour key.
                 Rectangle lTargetRectangle = new Rectangle((int)lPosition.X, (int)lPosition.Y, lImages[0].Width, lImages[0].Height);
 
-                ImageAttributes lImageAttributes = new ImageAttributes();
-                lImageAttributes.SetColorKey(Color.FromArgb(0, 255, 0), Color.FromArgb(0, 255, 0));
+                using (ImageAttributes lImageAttributes = new ImageAttributes())
+                {
+                    lImageAttributes.SetColorKey(Color.FromArgb(0, 255, 0), Color.FromArgb(0, 255, 0));
 
-                Graphics.FromImage(LevelImg).DrawImage(lImages[0], lTargetRectangle, 0, 0, lImages[0].Width, lImages[0].Height, GraphicsUnit.Pixel, lImageAttributes);
+                    using (Graphics lGraphics = Graphics.FromImage(LevelImg))
+                        lGraphics.DrawImage(lImages[0], lTargetRectangle, 0, 0, lImages[0].Width, lImages[0].Height, GraphicsUnit.Pixel, lImageAttributes);
+                }
             }
 
             Vector2D lBallPosition = new Vector2D(paramFile.GetInt(@"BallPosX"), paramFile.GetInt(@"BallPosY"));

@@ -290,7 +290,8 @@ namespace Balls
           mRecordPos = new Point(Prm.GetInt("RecordPosX"), 0);
           // Because the text is rotated, its measured width is its height on screen. With a screen
           // height of 320 and a width of 200, Y = 160 - 100 = 60.
-          mRecordPos.Y = (int)(SGGlobals.gScreenSize.Height / 2 - Graphics.FromImage(mBufferImage).MeasureString(mRecords[(int)Program.gCurrentWorld], mRecordFont).Width / 2);
+          using(Graphics g = Graphics.FromImage(mBufferImage))
+            mRecordPos.Y = (int)(SGGlobals.gScreenSize.Height / 2 - g.MeasureString(mRecords[(int)Program.gCurrentWorld], mRecordFont).Width / 2);
 
           // Oui and Non start locked so they cannot be tapped until the panel has finished sliding
           // open.
@@ -513,6 +514,7 @@ namespace Balls
           }
           break;
       }
+      ImgAttr.Dispose();
     }
 
     /// <summary>
@@ -777,7 +779,8 @@ namespace Balls
             SavePrm.WriteFile(AssemblyPath + "Save.param");
             // The new, shorter text has a different length, so it is centred again in the same way
             // as in Init.
-            mRecordPos.Y = (int)(SGGlobals.gScreenSize.Height / 2 - Graphics.FromImage(mBufferImage).MeasureString(mRecords[(int)Program.gCurrentWorld], mRecordFont).Width / 2);
+            using(Graphics g = Graphics.FromImage(mBufferImage))
+              mRecordPos.Y = (int)(SGGlobals.gScreenSize.Height / 2 - g.MeasureString(mRecords[(int)Program.gCurrentWorld], mRecordFont).Width / 2);
           }
           else if(Btn.mName.Equals("Non"))
           {

@@ -1,6 +1,6 @@
 /*
- * A message-only window that registers hardware key code 91 as a hotkey on the current game form.
- * When WM_HOTKEY arrives, it sends that form behind other windows. Every message it receives is
+ * A message-only window that registers hardware key code 91 as a hotkey on itself. When WM_HOTKEY
+ * arrives, it sends the current game form behind other windows. Every message it receives is
  * also written, by arrival number, into test.param in the application folder, and the file is
  * rewritten each time.
  */
@@ -31,7 +31,7 @@ namespace Balls
         private string applicationDirectory;
 
         /// <summary>
-        /// SGGlobals.gCurrentForm must already be set, since its handle receives the hotkey.
+        /// The hotkey is registered on this window's own handle, so WndProc receives WM_HOTKEY.
         /// </summary>
         public MessageHandler()
         {
@@ -40,9 +40,9 @@ namespace Balls
             applicationDirectory = Path.GetDirectoryName(assembly.GetModules()[0].FullyQualifiedName);
             if (!applicationDirectory.EndsWith("\\")) applicationDirectory += "\\";
             saveFile = new ParamFile(applicationDirectory + "test.param", false);
-            // Any existing claim on the key is released before it is registered for this form.
+            // Any existing claim on the key is released before it is registered for this window.
             UnregisterFunc1(0, VK_THOME);
-            RegisterHotKey(SGGlobals.gCurrentForm.Handle, VK_THOME, 0, VK_THOME);
+            RegisterHotKey(Hwnd, VK_THOME, 0, VK_THOME);
         }
 
         protected override void WndProc(ref Message msg)

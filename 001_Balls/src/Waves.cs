@@ -64,11 +64,11 @@ namespace Balls
         {
             foreach (Wave w in this)
             {
-                // A circle grows only while one more step stays within mMaxRay: with speed 5 and
-                // max 100, a ray of 95 grows to 100 and then stops.
-                if (w.mRay <= mMaxRay - mSpeed)
+                // A circle grows until it reaches mMaxRay, the last step cut short: with speed 5
+                // and max 98, a ray of 95 grows to 98 and then stops.
+                if (w.mRay < mMaxRay)
                 {
-                    w.IncRay(mSpeed);
+                    w.IncRay(Math.Min(mSpeed, mMaxRay - w.mRay));
                     // Integer blend by ray over mMaxRay: start R 0, end R 200, max 100 and ray 50
                     // give 200*50/100+0 = 100.
                     int r = ((mEndColor.R - mStartColor.R) * w.mRay) / mMaxRay + mStartColor.R;

@@ -1,8 +1,9 @@
 /*
  * Stand-in for Microsoft.WindowsCE.Forms, which only the .NET Compact Framework of Windows CE has.
  * It holds only the members that SmartGame and Balls call: the LogFont description that
- * SGTools fills, with its enums, and a MessageWindow whose WndProc receives Message values. No
- * native window lies behind MessageWindow here; messages reach it when a caller hands them in.
+ * SGTools fills, with its enums, and a MessageWindow with its Hwnd, whose WndProc receives Message
+ * values. No native window lies behind MessageWindow here; messages reach it when a caller hands
+ * them in.
  */
 namespace Microsoft.WindowsCE.Forms
 {
@@ -36,6 +37,12 @@ namespace Microsoft.WindowsCE.Forms
 
 	public class MessageWindow
 	{
+		// No native window lies behind it, so its handle is null.
+		public System.IntPtr Hwnd
+		{
+			get { return System.IntPtr.Zero; }
+		}
+
 		protected virtual void WndProc(ref Message m)
 		{
 		}

@@ -194,6 +194,15 @@ namespace Balls.Tests
             lWaves.Update(Vector2D.Zero);
             Assert.Single(lWaves);
             Assert.Equal(15, lWaves[0].mRay);
+
+            // A max ray that the steps do not land on exactly is still reached, so the wave ends.
+            Waves lUneven = new Waves(3, 0, 10, 10, Color.Black, Color.White, 1);
+            lUneven.Update(lTouch);
+            for (int i = 0; i < 5; i++)
+            {
+                lUneven.Update(Vector2D.Zero);
+            }
+            Assert.Empty(lUneven);
         }
 
         [Fact]
