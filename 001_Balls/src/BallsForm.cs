@@ -18,12 +18,12 @@ namespace Balls
     {
         public BallsForm() : base(SGForm.WindowMode.MODE_WINDOWED)
         {
-            // Screen indexes are fixed: 0 first, 1 menu, 2 rules, 3 in game.
-            mScreens = new SGScreen[4];
-            mScreens[0] = new FirstScreen();
-            mScreens[1] = new MenuScreen();
-            mScreens[2] = new RulesScreen();
-            mScreens[3] = new InGameScreen();
+            // Each screen sits at its GameScreen index: 0 first, 1 menu, 2 rules, 3 in game.
+            mScreens = new SGScreen[(int)GameScreen.NB_GAMESTATES];
+            mScreens[(int)GameScreen.GS_FIRST_SCREEN] = new FirstScreen();
+            mScreens[(int)GameScreen.GS_MENU] = new MenuScreen();
+            mScreens[(int)GameScreen.GS_RULES] = new RulesScreen();
+            mScreens[(int)GameScreen.GS_GAME] = new InGameScreen();
             Name = "Impact Ball";
             Text = "Impact Ball";
             Init();
@@ -47,8 +47,8 @@ namespace Balls
             SGGlobals.gLocales = new ParamFile(assembly.GetManifestResourceStream(globs.GetString("LocalesDirectory") + SGLoca.GetLocalFileName("Texts.param")));
 
             Program.gNbLevels = globs.GetInt("NbLevels");
-            // Sized 3 and indexed by World cast to int: ground, ice and wood.
-            Program.gNbLevelsByWorld = new int[3];
+            // Indexed by World cast to int: ground, ice and wood.
+            Program.gNbLevelsByWorld = new int[(int)World.W_WORLDS_COUNT];
             Program.gNbLevelsByWorld[(int)World.W_GROUND] = globs.GetInt("NbLevelsGround");
             Program.gNbLevelsByWorld[(int)World.W_ICE] = globs.GetInt("NbLevelsIce");
             Program.gNbLevelsByWorld[(int)World.W_WOOD] = globs.GetInt("NbLevelsWood");

@@ -77,8 +77,8 @@ namespace Balls
     /// </summary>
     public MenuScreen()
     {
-      mBackImages = new Image[3];
-      mRecords = new string[3];
+      mBackImages = new Image[(int)World.W_WORLDS_COUNT];
+      mRecords = new string[(int)World.W_WORLDS_COUNT];
     }
 
     /// <summary>
@@ -143,11 +143,10 @@ namespace Balls
       // against the embedded resource prefix.
       ParamFile Prm = new ParamFile(Asmb.GetManifestResourceStream(prefix + "Menu.param"));
       {
-        // The load order fixes the World-to-index mapping used everywhere else: ground at 2, ice
-        // at 1, wood at 0.
-        mBackImages[2] = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("GroundBack")));
-        mBackImages[1] = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("IceBack")));
-        mBackImages[0] = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("WoodBack")));
+        // Each background goes to its world's index: ground at 2, ice at 1, wood at 0.
+        mBackImages[(int)World.W_GROUND] = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("GroundBack")));
+        mBackImages[(int)World.W_ICE] = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("IceBack")));
+        mBackImages[(int)World.W_WOOD] = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("WoodBack")));
 
         WorldChoice = new Bitmap(Asmb.GetManifestResourceStream(prefix + Prm.GetString("WorldChoiceImg")));
         WorldChoicePos = new Point(Prm.GetInt("WorldChoicePosX"), Prm.GetInt("WorldChoicePosY"));
@@ -284,9 +283,9 @@ namespace Balls
           ParamFile SavePrm = new ParamFile(AssemblyPath + "Save.param", false);
           // Each line reads "<LEVEL> n <TIME> mm:ss" with two-digit minutes and seconds. For
           // example, level 4 reached at 3 min 7 s gives "<LEVEL> 4 <TIME> 03:07".
-          mRecords[2] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("GroundLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("GroundMin"), SavePrm.GetInt("GroundSec"));
-          mRecords[1] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("IceLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("IceMin"), SavePrm.GetInt("IceSec"));
-          mRecords[0] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("WoodLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("WoodMin"), SavePrm.GetInt("WoodSec"));
+          mRecords[(int)World.W_GROUND] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("GroundLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("GroundMin"), SavePrm.GetInt("GroundSec"));
+          mRecords[(int)World.W_ICE] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("IceLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("IceMin"), SavePrm.GetInt("IceSec"));
+          mRecords[(int)World.W_WOOD] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("WoodLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("WoodMin"), SavePrm.GetInt("WoodSec"));
           mRecordPos = new Point(Prm.GetInt("RecordPosX"), 0);
           // Because the text is rotated, its measured width is its height on screen. With a screen
           // height of 320 and a width of 200, Y = 160 - 100 = 60.
@@ -654,9 +653,8 @@ namespace Balls
           }
           else if(Btn.mName.Equals("Play"))
           {
-            // The screen at index 3 of the form's list, the same one that a second tap on the
-            // selected world opens.
-            SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[3]);
+            // The in-game screen, the same one that a second tap on the selected world opens.
+            SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_GAME]);
           }
           else if(Btn.mName.Equals("Wood"))
           {
@@ -678,7 +676,7 @@ namespace Balls
             {
               // The Wood button is left off here; Init switches it back on when the menu is set up
               // again.
-              SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[3]);
+              SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_GAME]);
             }
           }
           else if(Btn.mName.Equals("Ice"))
@@ -695,7 +693,7 @@ namespace Balls
             }
             else
             {
-              SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[3]);
+              SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_GAME]);
             }
           }
           else if(Btn.mName.Equals("Ground"))
@@ -712,13 +710,12 @@ namespace Balls
             }
             else
             {
-              SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[3]);
+              SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_GAME]);
             }
           }
           else if(Btn.mName.Equals("Rules"))
           {
-            // The screen at index 2 of the form's list.
-            SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[2]);
+            SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_RULES]);
           }
           else if(Btn.mName.Equals("Reinitialiser"))
           {
@@ -754,7 +751,7 @@ namespace Balls
                   SavePrm.SetInt("WoodLevel", 0);
                   SavePrm.SetInt("WoodMin", 0);
                   SavePrm.SetInt("WoodSec", 0);
-                  mRecords[0] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("WoodLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("WoodMin"), SavePrm.GetInt("WoodSec"));
+                  mRecords[(int)World.W_WOOD] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("WoodLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("WoodMin"), SavePrm.GetInt("WoodSec"));
                   break;
                 }
               case World.W_GROUND:
@@ -762,7 +759,7 @@ namespace Balls
                   SavePrm.SetInt("GroundLevel", 0);
                   SavePrm.SetInt("GroundMin", 0);
                   SavePrm.SetInt("GroundSec", 0);
-                  mRecords[2] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("GroundLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("GroundMin"), SavePrm.GetInt("GroundSec"));
+                  mRecords[(int)World.W_GROUND] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("GroundLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("GroundMin"), SavePrm.GetInt("GroundSec"));
                   break;
                 }
               case World.W_ICE:
@@ -770,7 +767,7 @@ namespace Balls
                   SavePrm.SetInt("IceLevel", 0);
                   SavePrm.SetInt("IceMin", 0);
                   SavePrm.SetInt("IceSec", 0);
-                  mRecords[1] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("IceLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("IceMin"), SavePrm.GetInt("IceSec"));
+                  mRecords[(int)World.W_ICE] = string.Format(SGLoca.GetLocalText("LEVEL") + " " + SavePrm.GetInt("IceLevel") + " " + SGLoca.GetLocalText("TIME") + " {0:00}:{1:00}", SavePrm.GetInt("IceMin"), SavePrm.GetInt("IceSec"));
                   break;
                 }
             }

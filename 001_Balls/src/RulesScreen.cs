@@ -147,7 +147,7 @@ namespace Balls
             if (mQuitBtn.Contains(MousePos) && mQuitBtn.mState != ButtonState.BS_INACTIF)
             {
                 mQuitBtn.mState = ButtonState.BS_JUST_RELEASED;
-                SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[1]);
+                SGGlobals.ChangeScreen(SGGlobals.gCurrentForm.mScreens[(int)GameScreen.GS_MENU]);
             }
         }
     }
