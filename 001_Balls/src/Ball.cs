@@ -48,7 +48,7 @@ namespace Balls
             mImage = image;
             mPosition = position;
             mLastPosition = position;
-            mSpeed = new Vector2D(0, 0);
+            mSpeed = Vector2D.Zero;
             mAcceleration = Vector2D.Zero;
             mPerimeter = perimeter;
             mCenter = centre;
@@ -290,7 +290,7 @@ namespace Balls
             if (mPosition.X <= obstacle.mPosition.X + obstacle.mMaskRelativePosition.X + obstacle.mMask.Width &&
                 mPosition.X + mImage.Width >= obstacle.mPosition.X + obstacle.mMaskRelativePosition.X &&
                 mPosition.Y <= obstacle.mPosition.Y + obstacle.mMaskRelativePosition.Y + obstacle.mMask.Height &&
-                mPosition.Y + mImage.Height >= obstacle.mPosition.Y + +obstacle.mMaskRelativePosition.Y)
+                mPosition.Y + mImage.Height >= obstacle.mPosition.Y + obstacle.mMaskRelativePosition.Y)
             {
                 obstacle.mIsUnder = true;
 

@@ -71,14 +71,14 @@ namespace Balls
             LevelImg = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + paramFile.GetString(@"BackImage")));
             BackImage = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + paramFile.GetString(@"BackImage")));
 
-            string lString = paramFile.GetString(@"World");
+            string lWorldName = paramFile.GetString(@"World");
 
             // Any other text leaves World at its previous value, since the field is static.
-            if (lString.Equals("Ground"))
+            if (lWorldName.Equals("Ground"))
                 World = World.W_GROUND;
-            else if (lString.Equals("Ice"))
+            else if (lWorldName.Equals("Ice"))
                 World = World.W_ICE;
-            else if (lString.Equals("Wood"))
+            else if (lWorldName.Equals("Wood"))
                 World = World.W_WOOD;
 
             WorldFrictionsCoef = paramFile.GetFloat(@"FrictionCoef");
@@ -93,12 +93,12 @@ namespace Balls
             // _PosY, _Move, _ZPos and, for moving ones, _StartX/Y, _EndX/Y and _Speed.
             for (int obj = 1; obj <= paramFile.GetInt(@"NbObstacles"); obj++)
             {
-                string lStringFile = paramFile.GetString(@"Obs" + obj + @"_Name");
+                string lObstacleName = paramFile.GetString(@"Obs" + obj + @"_Name");
 
                 // Each obstacle has a folder named after it with a parameter file of the same
                 // name, e.g. name Rock gives RessourcesPath + Rock.Rock.param; its images are
                 // looked up in that folder too.
-                ParamFile lParamFile = new ParamFile(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lStringFile + "." + lStringFile + ".param"));
+                ParamFile lParamFile = new ParamFile(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lObstacleName + "." + lObstacleName + ".param"));
 
                 List<Image> lImages = new List<Image>();
 
@@ -106,13 +106,13 @@ namespace Balls
                 // the painted size.
                 for (int img = 1; img <= lParamFile.GetInt("NbImages"); img++)
                 {
-                    string lStringImg = lStringRessourcesPath + lStringFile + @"." + lParamFile.GetString(@"Image" + img);
+                    string lStringImg = lStringRessourcesPath + lObstacleName + @"." + lParamFile.GetString(@"Image" + img);
                     lImages.Add(new Bitmap(lAssembly.GetManifestResourceStream(lStringImg)));
                 }
 
                 // Collision mask, whose black pixels Ball.GetCollisionPoint treats as solid;
                 // MaskPosX/Y place it relative to the obstacle's position.
-                Image lMask = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lStringFile + @"." + lParamFile.GetString(@"Mask")));
+                Image lMask = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lObstacleName + @"." + lParamFile.GetString(@"Mask")));
 
                 Vector2D lMaskRelativePosition = new Vector2D(lParamFile.GetInt("MaskPosX"), lParamFile.GetInt("MaskPosY"));
 
@@ -139,7 +139,7 @@ namespace Balls
 
                 if (lParamFile.GetInt(@"IsOver") == 1)
                 {
-                    lOverimage = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lStringFile + @"." + lParamFile.GetString(@"OverImage")));
+                    lOverimage = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lObstacleName + @"." + lParamFile.GetString(@"OverImage")));
                 }
 
                 Obstacle lObstacle = new Obstacle(lImages, lMask, lPosition, lIsMoving, lAnimType, lObstacleType, lMaskRelativePosition, lOverimage);
@@ -211,28 +211,28 @@ namespace Balls
 
             Vector2D lBallPosition = new Vector2D(paramFile.GetInt(@"BallPosX"), paramFile.GetInt(@"BallPosY"));
 
-            string lString2 = paramFile.GetString(@"Ball");
+            string lBallName = paramFile.GetString(@"Ball");
             // The ball's parameter file is named by the level's Ball key and sits directly under
             // RessourcesPath.
-            ParamFile lParamFile2 = new ParamFile(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lString2 + @".param"));
+            ParamFile lBallParamFile = new ParamFile(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lBallName + @".param"));
 
-            Image lStarSheet = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lParamFile2.GetString(@"Image")));
+            Image lBallImage = new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lBallParamFile.GetString(@"Image")));
 
             List<Vector2D> lPerimeter = new List<Vector2D>();
 
-            Vector2D lCenter = new Vector2D(lParamFile2.GetInt("CentreX"), lParamFile2.GetInt("CentreY"));
+            Vector2D lCenter = new Vector2D(lBallParamFile.GetInt("CentreX"), lBallParamFile.GetInt("CentreY"));
 
-            for (int i = 1; i <= lParamFile2.GetInt(@"NPointsPerimeter"); i++)
+            for (int i = 1; i <= lBallParamFile.GetInt(@"NPointsPerimeter"); i++)
             {
-                lPerimeter.Add(new Vector2D(lParamFile2.GetInt("PerimX" + i), lParamFile2.GetInt("PerimY" + i)));
+                lPerimeter.Add(new Vector2D(lBallParamFile.GetInt("PerimX" + i), lBallParamFile.GetInt("PerimY" + i)));
             }
 
             // Appends the first half of the perimeter again, so a contact run crossing the start
             // of the list stays contiguous in GetCollisionPoint; e.g. 8 points give a list of 12,
             // where entries 8 to 11 repeat 0 to 3, and 9 points append 4.
-            for (int i = 1; i <= lParamFile2.GetInt(@"NPointsPerimeter") / 2; i++)
+            for (int i = 1; i <= lBallParamFile.GetInt(@"NPointsPerimeter") / 2; i++)
             {
-                lPerimeter.Add(new Vector2D(lParamFile2.GetInt("PerimX" + i), lParamFile2.GetInt("PerimY" + i)));
+                lPerimeter.Add(new Vector2D(lBallParamFile.GetInt("PerimX" + i), lBallParamFile.GetInt("PerimY" + i)));
             }
 
             // Animation i (1-based in the file) becomes lAnims[i-1], with its draw offset at the
@@ -240,23 +240,23 @@ namespace Balls
             List<List<Image>> lAnims = new List<List<Image>>();
             List<Point> lAnimOffsets = new List<Point>();
 
-            for (int i = 1; i <= lParamFile2.GetInt(@"NbAnims"); i++)
+            for (int i = 1; i <= lBallParamFile.GetInt(@"NbAnims"); i++)
             {
                 List<Image> lAnim = new List<Image>();
 
-                for (int j = 1; j <= lParamFile2.GetInt("Anim" + i.ToString() + "NbImg"); j++)
+                for (int j = 1; j <= lBallParamFile.GetInt("Anim" + i.ToString() + "NbImg"); j++)
                 {
-                    lAnim.Add(new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lParamFile2.GetString(@"Anim" + i + @"Img" + j))));
+                    lAnim.Add(new Bitmap(lAssembly.GetManifestResourceStream(lStringRessourcesPath + lBallParamFile.GetString(@"Anim" + i + @"Img" + j))));
                 }
 
                 lAnims.Add(lAnim);
-                lAnimOffsets.Add(new Point(lParamFile2.GetInt("Anim" + i + "OffsetX"), lParamFile2.GetInt("Anim" + i + "OffsetY")));
+                lAnimOffsets.Add(new Point(lBallParamFile.GetInt("Anim" + i + "OffsetX"), lBallParamFile.GetInt("Anim" + i + "OffsetY")));
             }
 
             // Also 1-based in the file and stored 0-based.
-            int lWinnAnim = lParamFile2.GetInt(@"WinAnim") - 1;
+            int lWinnAnim = lBallParamFile.GetInt(@"WinAnim") - 1;
 
-            Ball = new Ball(lStarSheet, lBallPosition, lPerimeter, lCenter, lAnims, lAnimOffsets, lWinnAnim);
+            Ball = new Ball(lBallImage, lBallPosition, lPerimeter, lCenter, lAnims, lAnimOffsets, lWinnAnim);
 
             // Ground and ice start the ball moving left by 5 and 3 units per step; wood keeps the
             // (0,0) set by the Ball constructor.
@@ -271,10 +271,10 @@ namespace Balls
 
             // The values pass to Waves in the order speed, min ray, max ray, ray for next, which
             // differs from the order they are read here.
-            int lWaveSpeed = paramFile.GetInt(@"WaveSpeed"); ;
-            int lWaveMaxRay = paramFile.GetInt(@"WaveMaxRay"); ;
-            int lWaveMinRay = paramFile.GetInt(@"WaveMinRay"); ;
-            int lWaveRayForNext = paramFile.GetInt(@"WaveRayForNext"); ;
+            int lWaveSpeed = paramFile.GetInt(@"WaveSpeed");
+            int lWaveMaxRay = paramFile.GetInt(@"WaveMaxRay");
+            int lWaveMinRay = paramFile.GetInt(@"WaveMinRay");
+            int lWaveRayForNext = paramFile.GetInt(@"WaveRayForNext");
 
             // Each component must lie in 0 to 255, or Color.FromArgb throws.
             Color lStartColor = Color.FromArgb(paramFile.GetInt("WaveStartColorR"), paramFile.GetInt("WaveStartColorG"), paramFile.GetInt("WaveStartColorB"));
@@ -330,7 +330,7 @@ namespace Balls
             // -1 ends any death animation, so Ball.Update runs physics again.
             Ball.mCurrentAnim = -1;
             Ball.mIsDead = false;
-            Ball.mAcceleration = new Vector2D(0, 0);
+            Ball.mAcceleration = Vector2D.Zero;
 
             if (World == World.W_GROUND)
             {
@@ -343,7 +343,7 @@ namespace Balls
             else
             {
                 // Wood starts at rest, as after Init.
-                Ball.mSpeed = new Vector2D(0, 0);
+                Ball.mSpeed = Vector2D.Zero;
             }
         }
 
