@@ -21,7 +21,7 @@ namespace SmartGame
 			{
 				g.Clear(Color.Black);
 
-				//On crÃ©e un font pour dessiner
+				//On crée un font pour dessiner
 				using (Font tr = new Font("Times New Roman", mTextSize, FontStyle.Bold))
 				using (SolidBrush brush = new SolidBrush(Color.FromArgb(255,255,255)))
 				{

@@ -3,7 +3,7 @@ using System.Drawing;
 using SmartGame;
 
 /// <summary>
-/// Classe gÃ©rant les variables globales du jeu
+/// Classe gérant les variables globales du jeu
 /// </summary>
 namespace SmartGame
 {
@@ -20,9 +20,9 @@ namespace SmartGame
 		public static SGLang gCurrentLanguage;
 
 		/// <summary>
-		/// Change l'affichage actuel par l'affichage demandÃ©
+		/// Change l'affichage actuel par l'affichage demandé
 		/// </summary>
-		/// <param name="newGameScreen">L'objet blackscreen qui sera affichÃ© Ã  la place</param>
+		/// <param name="newGameScreen">L'objet blackscreen qui sera affiché à la place</param>
 		public static void ChangeScreen(SGScreen newGameScreen)
 		{
 			Cursor.Current = Cursors.WaitCursor;

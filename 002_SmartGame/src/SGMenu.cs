@@ -18,13 +18,13 @@ namespace SmartGame
 
 	public class MenuButton
 	{
-		public Image mPressedImage;		// Image du boutton pressÃ©
+		public Image mPressedImage;		// Image du boutton pressé
 		public Image mReleasedImage;	// Image du boutton en temps normal
-		public Point mImagePosition;	// CoordonnÃ©e du boutton);
+		public Point mImagePosition;	// Coordonnée du boutton);
 		public Rectangle mClicZone;		// Zone de clique du boutton
 
 		public string mName;			// Son nom
-		public ButtonState mState;		// Son Ã©tat
+		public ButtonState mState;		// Son état
 
 		/// <summary>
 		/// Constructeur du boutton
@@ -64,7 +64,7 @@ namespace SmartGame
 		/// <summary>
 		/// Teste si la position contient le bouton
 		/// </summary>
-		/// <param name="pos">La position du point Ã  tester.</param>
+		/// <param name="pos">La position du point à tester.</param>
 		/// <returns>True si le point est dans le bouton</returns>
 		public bool Contains(Point pos)
 		{

@@ -17,12 +17,12 @@ namespace SmartGame
 		public abstract void OnMouseUp(Point MousePos);
 
 
-		// A ne pas redÃ©finir forcÃ©ment dans la screen Fille
+		// A ne pas redéfinir forcément dans la screen Fille
 		public virtual void LostFocus()
 		{
 		}
 
-		// A ne pas redÃ©finir forcÃ©ment dans la screen Fille
+		// A ne pas redéfinir forcément dans la screen Fille
 		public virtual void GotFocus()
 		{
 		}

@@ -6,19 +6,19 @@ using Microsoft.WindowsCE.Forms;
 
 
 /// <summary>
-/// Classe regroupant des fonctions utiles Ã  tous les jeux
+/// Classe regroupant des fonctions utiles à tous les jeux
 /// </summary>
 namespace SmartGame
 {
 	public static class SGTools
 	{
 		/// <summary>
-		/// CrÃ©e une police de lettre tournÃ©e dans le sens horaire de angleInDegrees 
+		/// Crée une police de lettre tournée dans le sens horaire de angleInDegrees 
 		/// </summary>
 		/// <param name="fontname">Le type de font</param>
 		/// <param name="fontSize">La taille de la font</param>
 		/// <param name="angleInDegrees">L'angle de rotation dans le sens horaire</param>
-		/// <returns>Le nouvel objet font crÃ©Ã© </returns>
+		/// <returns>Le nouvel objet font créé </returns>
 		public static Font CreateRotatedFont(String fontname, int fontSize, int angleInDegrees)
 		{
 			LogFont myLogFont = new LogFont();
