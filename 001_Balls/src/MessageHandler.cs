@@ -27,7 +27,7 @@ namespace Balls
         public static int MOD_KEYUP = 0x1000;
 
         private int cpt;
-        private ParamFile saveFile;
+        private ParamFile messageFile;
         private string applicationDirectory;
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Balls
             Assembly assembly = Assembly.GetExecutingAssembly();
             applicationDirectory = Path.GetDirectoryName(assembly.GetModules()[0].FullyQualifiedName);
             if (!applicationDirectory.EndsWith("\\")) applicationDirectory += "\\";
-            saveFile = new ParamFile(applicationDirectory + "test.param", false);
+            messageFile = new ParamFile(applicationDirectory + "test.param", false);
             // Any existing claim on the key is released before it is registered for this window.
             UnregisterFunc1(0, VK_THOME);
             RegisterHotKey(Hwnd, VK_THOME, 0, VK_THOME);
@@ -48,8 +48,8 @@ namespace Balls
         protected override void WndProc(ref Message msg)
         {
             // The counter grows with each message, giving keys Mess0, Mess1 and so on.
-            saveFile.SetInt("Mess"+cpt.ToString(), msg.Msg);
-            saveFile.WriteFile(applicationDirectory + "test.param");
+            messageFile.SetInt("Mess"+cpt.ToString(), msg.Msg);
+            messageFile.WriteFile(applicationDirectory + "test.param");
             cpt++;
 
             base.WndProc(ref msg);
